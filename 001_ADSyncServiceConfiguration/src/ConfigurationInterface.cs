@@ -21,6 +21,14 @@ namespace ADSyncService.Configuration
 			T GetService(string userName, string password);
 			void CloseChannel(object channel);
 		}
+
+		public interface ISyncDataServiceFactory : IServiceFactory<SyncDataServiceProvider.ISyncDataService>
+		{
+		}
+
+		public interface IReportEventServiceFactory : IServiceFactory<IReportEventService>
+		{
+		}
 	}
 
 	namespace SyncDataServiceProvider

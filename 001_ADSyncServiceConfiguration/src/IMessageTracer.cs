@@ -13,6 +13,18 @@ namespace ADSyncService.Configuration
 	}
 
 	/// <summary>
+	/// Levels compared with EventLogLevel and ClientEventLevel: a sink takes a message whose level
+	/// is at or below its own.
+	/// </summary>
+	public enum ADSyncEventLogLevel
+	{
+		Error = 1,
+		Warning = 2,
+		Info = 3,
+		Debug = 4,
+	}
+
+	/// <summary>
 	/// The IsTrace flags let callers skip building costly messages when that level is off.
 	/// </summary>
 	public interface IMessageTracer
@@ -43,4 +55,7 @@ namespace ADSyncService.Configuration
 
 	}
 
+	public interface ITracer : IMessageTracer, IClientEventTracer
+	{
+	}
 }

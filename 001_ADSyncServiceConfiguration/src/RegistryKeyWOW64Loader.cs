@@ -18,7 +18,7 @@ namespace ADSyncService.Configuration
             int hr;
             // Opens the key with full access, or creates it if absent. The handle is kept in
             // HAppRegistryKey for later reads and writes.
-            int error = RegistryEx.RegCreateKeyEx(RegistryEx.HKEY_LOCAL_MACHINE, appRegistryKey, 0, null, 0u, (int)flags, IntPtr.Zero, out this.HAppRegistryKey, out hr);
+            int error = RegistryEx.RegCreateKeyEx(RegistryEx.HKEY_LOCAL_MACHINE, appRegistryKey, 0, null, 0u, (int)flags, 0, out this.HAppRegistryKey, out hr);
             if (error != 0)
             {
                 throw new ApplicationException(String.Format("Failed to create or open registry key 'HKLM\\{0}' with error {1}.", appRegistryKey, (RegistryEx.RegErrors)error));

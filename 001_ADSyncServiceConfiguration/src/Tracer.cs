@@ -128,9 +128,9 @@ namespace ADSyncService.Configuration
 
         public void ReportException(string name, Exception ex, EventLogMessage message, params object[] args)
         {
-            // The exception text is appended to the caller's own message object. "Sync failed"
-            // becomes "Sync failed Exception: ...", and an empty message becomes "Exception: ...".
-            message.Message = (String.IsNullOrEmpty(message.Message) ? String.Empty : (message.Message + " ")) + String.Format("Exception: {0}", ex);
+            // The exception text is appended to a copy, so the shared message keeps its text. "Sync
+            // failed" becomes "Sync failed Exception: ...", and an empty message becomes "Exception: ...".
+            message = new EventLogMessage { EventID = message.EventID, Type = message.Type, Message = (String.IsNullOrEmpty(message.Message) ? String.Empty : (message.Message + " ")) + String.Format("Exception: {0}", ex) };
             // An aborted thread sends only the generic OperationAborted message under the normal
             // level rules, and the details go to trace output. Other exceptions are forced to both
             // the event log and the service.

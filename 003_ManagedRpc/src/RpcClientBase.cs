@@ -11,20 +11,29 @@ namespace Managed.Rpc
         unsafe void* m_bindingHandle;
         unsafe _SEC_WINNT_AUTH_IDENTITY_W* m_pAuth;
 
+        const string DefaultProtocolSequence = "ncacn_ip_tcp";
+        const uint RPC_C_AUTHN_WINNT = 10u;
+        const uint RPC_C_AUTHN_LEVEL_PKT_PRIVACY = 6u;
+        const uint SEC_WINNT_AUTH_IDENTITY_UNICODE = 2u;
+
         protected RpcClientBase(string machineName, string protocolSequence,NetworkCredential nc,uint authnSvc)
         {
+            this.Initialize(machineName, protocolSequence, nc, authnSvc);
         }
 
         public RpcClientBase(string machineName, NetworkCredential nc, uint authnSvc)
         {
+            this.Initialize(machineName, DefaultProtocolSequence, nc, authnSvc);
         }
 
         public RpcClientBase(string machineName, NetworkCredential nc)
         {
+            this.Initialize(machineName, DefaultProtocolSequence, nc, RPC_C_AUTHN_WINNT);
         }
 
         public RpcClientBase(string machineName)
         {
+            this.Initialize(machineName, DefaultProtocolSequence, null, RPC_C_AUTHN_WINNT);
         }
 
         public unsafe void SetTimeOut(int value)
@@ -39,12 +48,76 @@ namespace Managed.Rpc
             }
         }
 
-        private void FreeAuthInfo()
+        private unsafe void FreeAuthInfo()
         {
+            if (this.m_pAuth != null)
+            {
+                Marshal.FreeHGlobal((IntPtr)this.m_pAuth->User);
+                Marshal.FreeHGlobal((IntPtr)this.m_pAuth->Domain);
+                Marshal.FreeHGlobal((IntPtr)this.m_pAuth->Password);
+                Marshal.FreeHGlobal((IntPtr)this.m_pAuth);
+                this.m_pAuth = null;
+            }
         }
 
-        private void Initialize(string machineName, string protocolSequence, NetworkCredential nc, uint authnSvc)
+        private unsafe void Initialize(string machineName, string protocolSequence, NetworkCredential nc, uint authnSvc)
         {
+            ushort* stringBinding = null;
+            int num;
+            fixed (char* protSeq = protocolSequence, networkAddress = machineName)
+            {
+                num = Module1.RpcStringBindingComposeW(null, (ushort*)protSeq, (ushort*)networkAddress, null, null, &stringBinding);
+            }
+            if (num != 0)
+            {
+                throw new RpcException("RpcStringBindingComposeW", num);
+            }
+
+            try
+            {
+                void* bindingHandle = null;
+                num = Module1.RpcBindingFromStringBindingW(stringBinding, &bindingHandle);
+                if (num != 0)
+                {
+                    throw new RpcException("RpcBindingFromStringBindingW", num);
+                }
+                this.m_bindingHandle = bindingHandle;
+            }
+            finally
+            {
+                Module1.RpcStringFreeW(&stringBinding);
+            }
+
+            if (nc != null)
+            {
+                this.m_pAuth = (_SEC_WINNT_AUTH_IDENTITY_W*)Marshal.AllocHGlobal(sizeof(_SEC_WINNT_AUTH_IDENTITY_W));
+                this.m_pAuth->User = (ushort*)Marshal.StringToHGlobalUni(nc.UserName);
+                this.m_pAuth->UserLength = (uint)nc.UserName.Length;
+                this.m_pAuth->Domain = (ushort*)Marshal.StringToHGlobalUni(nc.Domain);
+                this.m_pAuth->DomainLength = (uint)nc.Domain.Length;
+                this.m_pAuth->Password = (ushort*)Marshal.StringToHGlobalUni(nc.Password);
+                this.m_pAuth->PasswordLength = (uint)nc.Password.Length;
+                this.m_pAuth->Flags = SEC_WINNT_AUTH_IDENTITY_UNICODE;
+                num = Module1.RpcBindingSetAuthInfoW(this.m_bindingHandle, null, RPC_C_AUTHN_LEVEL_PKT_PRIVACY, authnSvc, this.m_pAuth, 0u);
+                if (num != 0)
+                {
+                    throw new RpcException("RpcBindingSetAuthInfoW", num);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Frees the binding handle and the auth info.
+        /// </summary>
+        private unsafe void ji()
+        {
+            if (this.m_bindingHandle != null)
+            {
+                void* bindingHandle = this.m_bindingHandle;
+                Module1.RpcBindingFree(&bindingHandle);
+                this.m_bindingHandle = null;
+            }
+            this.FreeAuthInfo();
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)

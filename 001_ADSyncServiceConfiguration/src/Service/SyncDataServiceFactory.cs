@@ -175,7 +175,7 @@ namespace ADSyncService.Configuration.Service
                                 // uses the factory current at that moment rather than the one
                                 // captured when the service was built.
                                 return SyncDataFactory.CreateChannel();
-                            }, SyncDataServiceFactory.CloseChannel, ADSyncConfiguration.SyncServiceRetryCount, TimeSpan.FromMilliseconds(ADSyncConfiguration.SyncServiceRetryIntervalMilliseconds), tracer, oldStat);
+                            }, this.CloseChannel, ADSyncConfiguration.SyncServiceRetryCount, TimeSpan.FromMilliseconds(ADSyncConfiguration.SyncServiceRetryIntervalMilliseconds), tracer, oldStat);
                     }
                     else
                     {

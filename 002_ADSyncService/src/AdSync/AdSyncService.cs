@@ -135,7 +135,7 @@ namespace ADSyncService.AdSync
 
 		/// <summary>
 		/// A full sync only queues data on SendDataHelper; sending happens later in SendData.
-		/// SyncOne with null ObjectIDs, or an empty result, queues nothing and still counts as
+		/// SpecifiedObjects with null ObjectIDs, or an empty result, queues nothing and still counts as
 		/// completed.
 		/// </summary>
 		private void ProcessFullSyncData(FullSyncOperation operation)
@@ -145,10 +145,10 @@ namespace ADSyncService.AdSync
 				ICollection<ObjectData> fullData = null;
 				switch (operation.SyncType)
 				{
-					case FullSyncType.SyncAll:
+					case FullSyncType.AllObjects:
 						fullData = ((AdChangeDataProvider)this.ADChangeDataProvider.Provider).GetData(operation.PropertiesToSync);
 						break;
-					case FullSyncType.SyncOne:
+					case FullSyncType.SpecifiedObjects:
 						if (operation.ObjectIDs != null)
 						{
 							fullData = ((AdChangeDataProvider)this.ADChangeDataProvider.Provider).GetData(
@@ -706,11 +706,11 @@ namespace ADSyncService.AdSync
 								EventLogMessages.UpdateStartedRestartRequired :
 								EventLogMessages.UpdateStarted;
 
-							this.Tracer.ReportMessage("UpdateService", EventOptions.TryToReport, message);
+							this.Tracer.ReportMessage("UpdateService", EventOptions.ForceSendClient, message);
 						}
 						else
 						{
-							this.Tracer.ReportMessage("UpdateService", EventOptions.TryToReport,
+							this.Tracer.ReportMessage("UpdateService", EventOptions.ForceSendClient,
 								EventLogMessages.CannotStartUpdate, error ?? string.Empty);
 
 							// A downloaded update that fails to start is removed; a failed
@@ -720,7 +720,7 @@ namespace ADSyncService.AdSync
 					}
 					else
 					{
-						this.Tracer.ReportMessage("UpdateService", EventOptions.TryToReport,
+						this.Tracer.ReportMessage("UpdateService", EventOptions.ForceSendClient,
 							EventLogMessages.CannotDownloadUpdate, error ?? string.Empty);
 					}
 				}

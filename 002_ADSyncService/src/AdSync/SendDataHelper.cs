@@ -77,9 +77,9 @@ namespace ADSyncService.AdSync
             foreach (DataRow row in dataObject.Data.Rows)
             {
                 string name = row["name"].ToString();
-                // Any name contained in "distinguishedName" is put in the shared group. Those rows
-                // are copied into every split item so each one still carries the object's DN.
-                Dictionary<string, List<DataRow>> rowObjects = "distinguishedName".IndexOf(name, StringComparison.InvariantCultureIgnoreCase) >= 0 ? rowsToOtherObjects : rowsToCurrentObject;
+                // The distinguishedName rows are put in the shared group. Those rows are copied
+                // into every split item so each one still carries the object's DN.
+                Dictionary<string, List<DataRow>> rowObjects = "distinguishedName".Equals(name, StringComparison.InvariantCultureIgnoreCase) ? rowsToOtherObjects : rowsToCurrentObject;
                 List<DataRow> rowList;
                 if (!rowObjects.TryGetValue(name, out rowList))
                 {                    
@@ -222,7 +222,7 @@ namespace ADSyncService.AdSync
                                 // being retried forever.
                                 if ((DateTime.UtcNow - currentObjectData.SendErrorDate.Value).TotalHours > removeErrIntervalHours)
                                 {
-                                    Tracer.ReportMessage("SendData", EventOptions.OperationInfo, EventLogMessages.ErrorDataIsRemoved, currentObjectData.ObjectID.GetDNOrID());
+                                    Tracer.ReportMessage("SendData", EventOptions.None, EventLogMessages.ErrorDataIsRemoved, currentObjectData.ObjectID.GetDNOrID());
                                     currentObjectData = null;
                                 }
                             }
@@ -263,7 +263,7 @@ namespace ADSyncService.AdSync
                                         bool containsPassword = item.Data.Rows.Cast<DataRow>().Any(r => r["name"].ToString().Equals("password", StringComparison.InvariantCultureIgnoreCase));
                                         if (containsPassword)
                                         {
-                                            Tracer.ReportMessage("SendData", ADSyncConfiguration.LogPasswordEvents ? EventOptions.OperationSuccess : EventOptions.OperationInfo, EventLogMessages.PasswordSent, item.ObjectID.GetDNOrID());
+                                            Tracer.ReportMessage("SendData", ADSyncConfiguration.LogPasswordEvents ? EventOptions.ForceLogAndSend : EventOptions.None, EventLogMessages.PasswordSent, item.ObjectID.GetDNOrID());
                                         }
                                     }
                                 }

@@ -288,4 +288,29 @@ namespace UpdateManager.UpdateServiceReference {
             this.Data = Data;
         }
     }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="UpdateType", Namespace="http://schemas.msoutlookonline.net/services/UpdateService/2010")]
+    public enum UpdateType : int {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Manual = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Automatic = 1,
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://schemas.msoutlookonline.net/services/UpdateService/2010", ConfigurationName="UpdateServiceReference.IUpdateService")]
+    public interface IUpdateService {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/GetUpdateInformation", ReplyAction="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/GetUpdateInformationResponse")]
+        UpdateManager.UpdateServiceReference.UpdateInformation GetUpdateInformation(UpdateManager.UpdateServiceReference.ApplicationVersion appVersion);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/GetNewVersionInformation", ReplyAction="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/GetNewVersionInformationResponse")]
+        UpdateManager.UpdateServiceReference.UpdateInformation GetNewVersionInformation(UpdateManager.UpdateServiceReference.ApplicationVersion appVersion);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/DownloadUpdate", ReplyAction="http://schemas.msoutlookonline.net/services/UpdateService/2010/IUpdateService/DownloadUpdateResponse")]
+        UpdateManager.UpdateServiceReference.DownloadUpdateResponse DownloadUpdate(UpdateManager.UpdateServiceReference.DownloadUpdateRequest request);
+    }
 }

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace ADSyncService.Tests
 {
+    [Collection("registry")]
     public class BuildMendTests
     {
         [Fact]

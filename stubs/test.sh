@@ -3,6 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 . stubs/env.sh
-stubs/samba-dc.sh start
 dotnet build ADSync.slnx
-dotnet test ADSync.slnx
+stubs/samba-dc.sh start
+stubs/control-panel.sh start
+stubs/settings.sh
+MONO_PATH="$ADSYNC_WCF_CLIENT" dotnet test ADSync.slnx --no-build

@@ -31,7 +31,7 @@ namespace ADSyncService.Tests
         [Fact]
         public void FailedBatchIsSplitSoNameTravelsAlone()
         {
-            var server = new FakeSyncDataService { Fail = true };
+            var server = new FakeSyncDataService { Failure = new InvalidOperationException() };
             var helper = new SendDataHelper(new Tracer(server), server);
             var id = new ObjectIdentity { ObjectID = Guid.NewGuid(), ObjectType = "user", DistinguishedName = "CN=a,DC=x" };
             helper.AddDataToSend(new[] { new ObjectData { ObjectID = id, DateStamp = DateTime.UtcNow, Data = new[] {
@@ -39,7 +39,7 @@ namespace ADSyncService.Tests
                 new AttributeData { Name = "mail", Value = new[] { "a@x" } } } } });
 
             helper.SendData();
-            server.Fail = false;
+            server.Failure = null;
             helper.SendData();
 
             var pieces = server.Batches.SelectMany(b => b)

@@ -6,11 +6,12 @@ using ADSyncService.Configuration.SyncDataServiceProvider;
 namespace ADSyncService.Tests
 {
     /// <summary>
-    /// Records the calls the client makes; Fail makes SynchronizeData throw.
+    /// Records the calls the client makes; SynchronizeData throws Failure while it is set.
     /// </summary>
     internal class FakeSyncDataService : ISyncDataService, ISyncDataServiceFactory, IReportEventServiceFactory, IReportEventService
     {
-        public bool Fail;
+        public Exception Failure;
+        public int Calls;
         public readonly List<SyncDataObject[]> Batches = new List<SyncDataObject[]>();
         public readonly List<SyncEvent> Events = new List<SyncEvent>();
 
@@ -39,9 +40,10 @@ namespace ADSyncService.Tests
 
         public void SynchronizeData(SyncData syncData)
         {
-            if (this.Fail)
+            this.Calls++;
+            if (this.Failure != null)
             {
-                throw new InvalidOperationException("refused");
+                throw this.Failure;
             }
             this.Batches.Add(syncData.DataObjects);
         }

@@ -68,7 +68,6 @@ namespace System.DirectoryServices
 	public class DirectoryEntry : IDisposable
 	{
 		private readonly LdapPath ldapPath;
-		private LdapConnection connection;
 
 		public DirectoryEntry(string path)
 		{
@@ -110,13 +109,9 @@ namespace System.DirectoryServices
 
 		internal void Load(string[] propertyNames)
 		{
-			if (this.connection == null)
-			{
-				this.connection = Ldap.Connect(this.ldapPath);
-			}
-
+			var connection = Ldap.Connect(this.ldapPath);
 			LdapControl[] controls;
-			var entries = Ldap.Search(this.connection, this.ldapPath.DN, LdapConnection.SCOPE_BASE, null, propertyNames, null, out controls);
+			var entries = Ldap.Search(connection, this.ldapPath.DN, LdapConnection.SCOPE_BASE, null, propertyNames, null, out controls);
 			foreach (var name in propertyNames)
 			{
 				this.Properties.Set(name, new object[0]);
@@ -126,18 +121,13 @@ namespace System.DirectoryServices
 			{
 				foreach (LdapAttribute attribute in entry.getAttributeSet())
 				{
-					this.Properties.Set(attribute.Name, Ldap.GetValues(this.connection, attribute, true));
+					this.Properties.Set(attribute.Name, Ldap.GetValues(connection, attribute, true));
 				}
 			}
 		}
 
 		public void Dispose()
 		{
-			if (this.connection != null)
-			{
-				this.connection.Disconnect();
-				this.connection = null;
-			}
 		}
 	}
 
@@ -226,31 +216,24 @@ namespace System.DirectoryServices
 		{
 			var path = this.SearchRoot.LdapPath;
 			var connection = Ldap.Connect(path);
-			try
+			var constraints = connection.SearchConstraints;
+			if (this.DirectorySynchronization != null)
 			{
-				var constraints = connection.SearchConstraints;
-				if (this.DirectorySynchronization != null)
-				{
-					constraints = new LdapSearchConstraints(constraints);
-					constraints.setControls(this.DirectorySynchronization.GetControl());
-				}
-
-				var attributes = this.PropertiesToLoad.Count == 0 ? null : this.PropertiesToLoad.Cast<string>().ToArray();
-				LdapControl[] responseControls;
-				var entries = Ldap.Search(connection, path.DN, LdapConnection.SCOPE_SUB, this.Filter, attributes, constraints, out responseControls);
-				var results = entries.Select(entry => new SearchResult(path.ToPath(entry.DN),
-					entry.getAttributeSet().Cast<LdapAttribute>().ToDictionary(a => a.Name, a => Ldap.GetValues(connection, a, false)))).ToList();
-				if (this.DirectorySynchronization != null)
-				{
-					this.DirectorySynchronization.TakeCookie(responseControls);
-				}
-
-				return new SearchResultCollection(results);
+				constraints = new LdapSearchConstraints(constraints);
+				constraints.setControls(this.DirectorySynchronization.GetControl());
 			}
-			finally
+
+			var attributes = this.PropertiesToLoad.Count == 0 ? null : this.PropertiesToLoad.Cast<string>().ToArray();
+			LdapControl[] responseControls;
+			var entries = Ldap.Search(connection, path.DN, LdapConnection.SCOPE_SUB, this.Filter, attributes, constraints, out responseControls);
+			var results = entries.Select(entry => new SearchResult(path.ToPath(entry.DN),
+				entry.getAttributeSet().Cast<LdapAttribute>().ToDictionary(a => a.Name, a => Ldap.GetValues(connection, a, false)))).ToList();
+			if (this.DirectorySynchronization != null)
 			{
-				connection.Disconnect();
+				this.DirectorySynchronization.TakeCookie(responseControls);
 			}
+
+			return new SearchResultCollection(results);
 		}
 
 		public void Dispose()

@@ -57,18 +57,41 @@ namespace System.DirectoryServices
 		private static readonly object SchemaLocker = new object();
 		private static Dictionary<string, string> syntaxes;
 
+		private static readonly Dictionary<string, LdapConnection> Connections = new Dictionary<string, LdapConnection>();
+
+		/// <summary>
+		/// One open connection per server, shared: Novell's Disconnect aborts its reader thread,
+		/// and thread aborts crash Mono now and then.
+		/// </summary>
 		public static LdapConnection Connect(LdapPath path)
 		{
-			var connection = new LdapConnection();
-			connection.Connect(path.Host, path.Port);
-			connection.Bind(LdapConnection.Ldap_V3, Environment.GetEnvironmentVariable("ADSYNC_BIND_USER") ?? string.Empty,
-				Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD") ?? string.Empty);
-			return connection;
+			lock (Connections)
+			{
+				LdapConnection connection;
+				var server = path.Host + ":" + path.Port;
+				if (!Connections.TryGetValue(server, out connection) || !connection.Connected)
+				{
+					connection = new LdapConnection();
+					connection.Connect(path.Host, path.Port);
+					connection.Bind(LdapConnection.Ldap_V3, Environment.GetEnvironmentVariable("ADSYNC_BIND_USER") ?? string.Empty,
+						Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD") ?? string.Empty);
+					Connections[server] = connection;
+				}
+
+				return connection;
+			}
 		}
 
 		public static List<LdapEntry> Search(LdapConnection connection, string baseDN, int scope, string filter, string[] attributes, LdapSearchConstraints constraints, out LdapControl[] responseControls)
 		{
-			var results = connection.Search(baseDN, scope, filter ?? "(objectClass=*)", attributes, false, constraints ?? connection.SearchConstraints);
+			lock (connection)
+			{
+				return Search(connection.Search(baseDN, scope, filter ?? "(objectClass=*)", attributes, false, constraints ?? connection.SearchConstraints), scope, out responseControls);
+			}
+		}
+
+		private static List<LdapEntry> Search(LdapSearchResults results, int scope, out LdapControl[] responseControls)
+		{
 			var entries = new List<LdapEntry>();
 			try
 			{

@@ -7,4 +7,4 @@ dotnet build ADSync.slnx
 stubs/samba-dc.sh start
 stubs/control-panel.sh start
 stubs/settings.sh
-MONO_PATH="$ADSYNC_WCF_CLIENT" dotnet test ADSync.slnx --no-build
+PATH="$PWD/stubs/bin:$PATH" MONO_PATH="$ADSYNC_WCF_CLIENT" dotnet test ADSync.slnx --no-build

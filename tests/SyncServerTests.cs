@@ -86,6 +86,7 @@ namespace ADSyncService.Tests
             helper.AddDataToSend(new[] { retried });
             helper.SendData();
             Assert.True(helper.HasDataToSend());
+            Thread.Sleep(1000); // the failure's event report still signs in with the wrong password
             ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
             helper.SendData();
             var lines = Received("data.txt", retried.ObjectID.ObjectID.ToString());
@@ -96,8 +97,8 @@ namespace ADSyncService.Tests
             ADSyncConfiguration.SetOption("AuthPassword", "wrong");
             helper.AddDataToSend(new[] { dropped });
             helper.SendData();
+            Thread.Sleep(1000);
             ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
-            Thread.Sleep(10);
             helper.SendData();
             ADSyncConfiguration.SetOption("RemoveErrorDataIntervalHours", "24");
             Assert.False(helper.HasDataToSend());
@@ -128,7 +129,8 @@ namespace ADSyncService.Tests
 
             var reported = Received("reported.txt", "not-completed " + (first + 4));
             Assert.Equal(new[] { "completed " + first, "completed " + (first + 1), "completed " + (first + 2), "completed " + (first + 3), "not-completed " + (first + 4) },
-                reported.Where(l => int.Parse(l.Split(' ')[1]) >= first && int.Parse(l.Split(' ')[1]) <= first + 4).OrderBy(l => l.Split(' ')[1]));
+                reported.Where(l => l.EndsWith(" " + ADSyncConfiguration.ClientID)).Select(l => l.Substring(0, l.LastIndexOf(' ')))
+                    .Where(l => int.Parse(l.Split(' ')[1]) >= first && int.Parse(l.Split(' ')[1]) <= first + 4).OrderBy(l => l.Split(' ')[1]));
         }
 
         [Fact]

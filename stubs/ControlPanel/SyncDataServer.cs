@@ -130,13 +130,13 @@ namespace ControlPanel
 
 		public ReportCompletedOperationsResponse ReportCompletedOperations(ReportCompletedOperationsRequest request)
 		{
-			this.data.Write("reported.txt", request.operationIDs.Select(id => "completed " + id).ToArray());
+			this.data.Write("reported.txt", request.operationIDs.Select(id => "completed " + id + " " + request.clientID).ToArray());
 			return new ReportCompletedOperationsResponse();
 		}
 
 		public ReportNotCompletedOperationsResponse ReportNotCompletedOperations(ReportNotCompletedOperationsRequest request)
 		{
-			this.data.Write("reported.txt", request.operationIDs.Select(id => "not-completed " + id).ToArray());
+			this.data.Write("reported.txt", request.operationIDs.Select(id => "not-completed " + id + " " + request.clientID).ToArray());
 			return new ReportNotCompletedOperationsResponse();
 		}
 

@@ -1,6 +1,6 @@
-// Stand-in for the control panel's sync server: hosts the project's ISyncDataService contract
-// over HTTPS on Mono's own System.ServiceModel and answers from a data folder that the operator
-// writes; what it receives is written down there in plain text.
+// Stand-in for the control panel's sync and update servers: hosts the project's ISyncDataService
+// and IUpdateService contracts over HTTPS on Mono's own System.ServiceModel and answers from a
+// data folder that the operator writes; what it receives is written down there in plain text.
 // Usage: mono ControlPanel.exe DATA_DIR PORT USER PASSWORD
 using System;
 using System.IdentityModel.Selectors;
@@ -27,6 +27,12 @@ namespace ControlPanel
 			var endpoint = syncHost.AddServiceEndpoint(typeof(ISyncDataService), binding, baseUrl + "ADSyncDataService/SyncDataService.svc/noSC");
 			endpoint.Behaviors.Add(new SecurityHeaderBehavior(validator));
 			syncHost.Open();
+
+			var updateHost = new ServiceHost(new UpdateServer(data));
+			updateHost.AddServiceEndpoint(typeof(UpdateManager.UpdateServiceReference.IUpdateService), new CustomBinding(
+				new MtomEncodingBindingElement(), new HttpsTransportBindingElement { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue }),
+				baseUrl + "UpdateServer/UpdateService.svc");
+			updateHost.Open();
 
 			Console.WriteLine("Control panel stand-in listening on " + baseUrl);
 			Thread.Sleep(Timeout.Infinite);

@@ -26,15 +26,14 @@ namespace System.DirectoryServices
 	public class DirectorySynchronization
 	{
 		private const string DirSyncOid = "1.2.840.113556.1.4.841";
+		private readonly DirectorySynchronizationOptions option;
 		private byte[] cookie;
 
 		public DirectorySynchronization(DirectorySynchronizationOptions option, byte[] cookie)
 		{
-			this.Option = option;
+			this.option = option;
 			this.cookie = cookie == null ? null : (byte[])cookie.Clone();
 		}
-
-		public DirectorySynchronizationOptions Option { get; set; }
 
 		public byte[] GetDirectorySynchronizationCookie()
 		{
@@ -44,7 +43,7 @@ namespace System.DirectoryServices
 		internal LdapControl GetControl()
 		{
 			var value = new Asn1Sequence(3);
-			value.add(new Asn1Integer((int)(long)this.Option));
+			value.add(new Asn1Integer((int)(long)this.option));
 			value.add(new Asn1Integer(int.MaxValue));
 			value.add(new Asn1OctetString(this.cookie == null ? new sbyte[0] : (sbyte[])(Array)this.cookie));
 			var stream = new MemoryStream();
@@ -157,11 +156,6 @@ namespace System.DirectoryServices
 			}
 		}
 
-		public bool Contains(string propertyName)
-		{
-			return this.Dictionary.Contains(propertyName.ToLowerInvariant());
-		}
-
 		internal void Set(string propertyName, object[] values)
 		{
 			this.read.Add(propertyName);
@@ -216,10 +210,10 @@ namespace System.DirectoryServices
 		{
 			var path = this.SearchRoot.LdapPath;
 			var connection = Ldap.Connect(path);
-			var constraints = connection.SearchConstraints;
+			LdapSearchConstraints constraints = null;
 			if (this.DirectorySynchronization != null)
 			{
-				constraints = new LdapSearchConstraints(constraints);
+				constraints = new LdapSearchConstraints(connection.SearchConstraints);
 				constraints.setControls(this.DirectorySynchronization.GetControl());
 			}
 
@@ -246,11 +240,6 @@ namespace System.DirectoryServices
 		internal SearchResultCollection(IEnumerable<SearchResult> results)
 		{
 			this.InnerList.AddRange(results.ToArray());
-		}
-
-		public SearchResult this[int index]
-		{
-			get { return (SearchResult)this.InnerList[index]; }
 		}
 
 		public void Dispose()

@@ -18,6 +18,7 @@ namespace ADSyncService.Tests
             var server = new FakeSyncDataService();
             var tracer = new Tracer(server);
             var message = new EventLogMessage { EventID = 1, Message = "Broke.", Type = System.Diagnostics.EventLogEntryType.Error };
+            ADSyncConfiguration.SetOption("ClientEventLevel", "1");
 
             tracer.ReportException("Test", new Exception("first"), message);
             tracer.ReportException("Test", new Exception("second"), message);
@@ -32,6 +33,7 @@ namespace ADSyncService.Tests
         public void FailedBatchIsSplitSoNameTravelsAlone()
         {
             var server = new FakeSyncDataService { Failure = new InvalidOperationException() };
+            ADSyncConfiguration.SetOption("RemoveErrorDataIntervalHours", "24");
             var helper = new SendDataHelper(new Tracer(server), server);
             var id = new ObjectIdentity { ObjectID = Guid.NewGuid(), ObjectType = "user", DistinguishedName = "CN=a,DC=x" };
             helper.AddDataToSend(new[] { new ObjectData { ObjectID = id, DateStamp = DateTime.UtcNow, Data = new[] {

@@ -43,8 +43,11 @@ namespace ADSyncService.Tests
                 directory.AddUser("pwout" + run, directory.OuOutside, "pwout@x");
                 ADSyncConfiguration.SetBaseOuDns(new[] { directory.Ou });
                 ADSyncConfiguration.SetOption("PasswordSyncEnabled", "true");
+                ADSyncConfiguration.SetOption("AdSyncEnabled", "false");
+                ADSyncConfiguration.SetOption("LogPasswordEvents", "true");
+                ADSyncConfiguration.SetOption("ClientEventLevel", "1");
                 ADSyncConfiguration.PropertiesToSync = new[] { "mail" };
-                ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
+                SyncServerTests.UseStandIn();
                 var service = new AdSyncService(new SyncDataServiceFactory { UseRetryService = true });
                 Assert.True(service.StartTrackingChanges());
                 try

@@ -23,9 +23,11 @@ namespace ADSyncService.Tests
             {
                 File.WriteAllLines(SyncServerTests.Panel + "configuration.txt", new[]
                 {
-                    "Enabled=true", "AdSyncEnabled=true", "BaseOuDn=" + directory.Ou, "PropertiesToSync=mail", "SyncIntervalMilliseconds=500"
+                    "Enabled=true", "SyncEnabled=true", "AdSyncEnabled=true", "PasswordSyncEnabled=false", "BaseOuDn=" + directory.Ou, "PropertiesToSync=mail",
+                    "SyncIntervalMilliseconds=500", "OperationsIntervalMilliseconds=60000", "ManagementIntervalMilliseconds=60000",
+                    "ClientEventLevel=3", "EventLogLevel=1"
                 });
-                ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
+                var clientID = SyncServerTests.UseStandIn();
                 var service = new Service();
                 service.Start();
                 var user = directory.AddUser("svc" + directory.Ou.Substring(5, 8), directory.Ou, "svc@x");
@@ -35,7 +37,7 @@ namespace ADSyncService.Tests
 
                 Assert.Contains(data, l => l.Contains(user));
                 Assert.True(File.Exists("SyncState.bin"));
-                Assert.Contains(SyncServerTests.Received("events.txt", "Service stopped."), l => l.Contains("Service stopped."));
+                Assert.Contains(SyncServerTests.Received("events.txt", clientID + " Information Service stopped."), l => l.Contains(clientID + " Information Service stopped."));
                 ADSyncConfiguration.SetOption("SyncIntervalMilliseconds", "5000");
             }
         }

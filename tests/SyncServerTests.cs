@@ -30,17 +30,33 @@ namespace ADSyncService.Tests
             return new string[0];
         }
 
-        private static AdSyncService NewService()
+        /// <summary>
+        /// Points the client at the stand-in as stubs/settings.sh does, with no retries, and gives
+        /// it a new client ID, the mark of this test's lines in the stand-in's files.
+        /// </summary>
+        internal static string UseStandIn()
         {
+            var services = "https://localhost:" + Environment.GetEnvironmentVariable("ADSYNC_PANEL_PORT") + "/WebServices/";
+            ADSyncConfiguration.SetOption("SyncDataService", services + "ADSyncDataService/SyncDataService.svc");
+            ADSyncConfiguration.SetOption("UpdateService", services + "UpdateServer/UpdateService.svc");
+            ADSyncConfiguration.SetOption("AuthUserName", Environment.GetEnvironmentVariable("ADSYNC_PANEL_USER"));
             ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
             ADSyncConfiguration.SetOption("SyncServiceRetryCount", "0");
+            ADSyncConfiguration.ClientID = Guid.NewGuid();
+            return ADSyncConfiguration.ClientID.ToString();
+        }
+
+        private static AdSyncService NewService()
+        {
             return new AdSyncService(new SyncDataServiceFactory { UseRetryService = true });
         }
 
         [Fact]
         public void FirstCallRegistersTheClientAndASecondRunReusesIt()
         {
+            UseStandIn();
             ADSyncConfiguration.ClientID = Guid.Empty;
+            File.WriteAllText(Panel + "operations.txt", "");
             NewService().ProcessPendingOperations();
             var clientID = ADSyncConfiguration.ClientID;
 
@@ -53,11 +69,14 @@ namespace ADSyncService.Tests
         [Fact]
         public void ConfigurationGoesIntoTheRegistryAndPropertiesIntoMemory()
         {
-            File.WriteAllLines(Panel + "configuration.txt", new[] { "ManagementIntervalMilliseconds=61000", "PropertiesToSync=mail,,cn" });
+            UseStandIn();
+            var interval = new Random().Next(61000, 3600000);
+            File.WriteAllLines(Panel + "configuration.txt", new[] { "ManagementIntervalMilliseconds=" + interval, "PropertiesToSync=mail,,cn" });
+            ADSyncConfiguration.PropertiesToSync = null;
             Assert.True(NewService().UpdateConfiguration());
 
             ADSyncConfiguration.ClearCache();
-            Assert.Equal(61000, ADSyncConfiguration.ManagementIntervalMilliseconds);
+            Assert.Equal(interval, ADSyncConfiguration.ManagementIntervalMilliseconds);
             Assert.Equal(new[] { "mail", "cn" }, ADSyncConfiguration.PropertiesToSync);
             Assert.Null(ADSyncConfiguration.GetOption<string>("PropertiesToSync", null));
         }
@@ -66,7 +85,9 @@ namespace ADSyncService.Tests
         public void QueuedDataIsSentAndAFailedBatchIsRetriedThenDropped()
         {
             var factory = new SyncDataServiceFactory { UseRetryService = true };
-            NewService();
+            UseStandIn();
+            ADSyncConfiguration.SetOption("RemoveErrorDataIntervalHours", "24");
+            ADSyncConfiguration.SetOption("ClientEventLevel", "1");
             var helper = new SendDataHelper(new Tracer(new ReportEventServiceFactory(factory)), factory);
             Func<string, ObjectData> item = name => new ObjectData
             {
@@ -117,6 +138,9 @@ namespace ADSyncService.Tests
                 (first + 2) + " UpdateConfiguration", (first + 3) + " UpdateService", (first + 4) + " Reboot"
             });
             ADSyncConfiguration.SetOption("AutoUpdateEnabled", "false");
+            UseStandIn();
+            // Set here, as the full syncs may run before the UpdateConfiguration operation applies it.
+            ADSyncConfiguration.SetOption("AdSyncEnabled", "true");
             var service = NewService();
 
             service.ProcessPendingOperations();
@@ -136,10 +160,10 @@ namespace ADSyncService.Tests
         [Fact]
         public void ClientInformationCarriesConfigurationHostAndStatistics()
         {
+            var clientID = UseStandIn();
             var service = NewService();
             service.SendInformation();
 
-            var clientID = ADSyncConfiguration.ClientID.ToString();
             var lines = Received("information.txt", clientID + " Stats=").Where(l => l.StartsWith(clientID)).ToArray();
             Assert.Contains(lines, l => l.StartsWith(clientID + " Stats=Call: "));
             Assert.Contains(lines, l => l == clientID + " DomainName=adsync.test");
@@ -151,7 +175,7 @@ namespace ADSyncService.Tests
         public void EventsReachTheServerAndTheEventLogByLevelAndAWrongPasswordIsRetriedThenGivenUp()
         {
             var factory = new SyncDataServiceFactory { UseRetryService = true };
-            NewService();
+            UseStandIn();
             var tracer = new Tracer(new ReportEventServiceFactory(factory));
             var marker = Guid.NewGuid().ToString("N");
             ADSyncConfiguration.SetOption("ClientEventLevel", "2");

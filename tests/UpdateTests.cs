@@ -21,12 +21,13 @@ namespace ADSyncService.Tests
     {
         private static readonly string Updates = SyncServerTests.Panel + "updates/YOUR-X86-APP-ID/";
         private readonly string work = Path.Combine(Path.GetTempPath(), "adsync-update-" + Guid.NewGuid().ToString("N"));
+        private readonly string clientID;
 
         public UpdateTests()
         {
             if (Directory.Exists(Updates)) Directory.Delete(Updates, true);
             Directory.CreateDirectory(this.work);
-            ADSyncConfiguration.SetOption("AuthPassword", Environment.GetEnvironmentVariable("ADSYNC_PANEL_PASSWORD"));
+            this.clientID = SyncServerTests.UseStandIn();
             ADSyncConfiguration.SetOption("AutoUpdateEnabled", "true");
             ADSyncConfiguration.SetOption("UpdateLocalTime", "00:00:00");
             ADSyncConfiguration.SetOption("UpdateLocalPeriod", "23:59:59");
@@ -82,7 +83,7 @@ namespace ADSyncService.Tests
             var updateFolder = File.ReadAllText(Path.Combine(this.work, "ran"));
             Assert.True(File.Exists(Path.Combine(updateFolder, "readme.txt")));
             Assert.Equal("1.0.1", File.ReadAllText(Path.Combine(updateFolder, "readme.txt")));
-            Assert.Contains(SyncServerTests.Received("events.txt", "Update started."), l => l.Contains("Update started."));
+            Assert.Contains(SyncServerTests.Received("events.txt", this.clientID + " Information Update started."), l => l.Contains(this.clientID + " Information Update started."));
 
             UpdateHelper.SaveState();
             Assert.Contains(updateFolder, File.ReadAllText("UpdateState.bin"));
@@ -92,7 +93,7 @@ namespace ADSyncService.Tests
             for (var i = 0; i < 100 && !File.Exists(Path.Combine(this.work, "ran")); i++) Thread.Sleep(100);
             Assert.Equal("1.0.2", File.ReadAllText(Path.Combine(File.ReadAllText(Path.Combine(this.work, "ran")), "readme.txt")));
             Assert.False(Directory.Exists(updateFolder));
-            Assert.Contains(SyncServerTests.Received("events.txt", "Update started. Restart is required."), l => l.Contains("Restart is required."));
+            Assert.Contains(SyncServerTests.Received("events.txt", this.clientID + " Information Update started. Restart is required."), l => l.Contains(this.clientID + " Information Update started. Restart"));
             UpdateHelper.CleanUpUpdates();
             UpdateHelper.SaveState();
             Assert.False(File.Exists("UpdateState.bin"));
@@ -123,13 +124,13 @@ namespace ADSyncService.Tests
             var service = NewService();
             this.Publish("1.0.3", false, false, withZip: false);
             service.UpdateService(true);
-            Assert.Contains(SyncServerTests.Received("events.txt", "Cannot download update"), l => l.Contains("Cannot download update"));
+            Assert.Contains(SyncServerTests.Received("events.txt", this.clientID + " Error Cannot download update"), l => l.Contains(this.clientID + " Error Cannot download update"));
 
             Directory.Delete(Updates + "1.0.3", true);
             this.Publish("1.0.4", false, false, withUpdater: false);
             var temp = Directory.GetDirectories(Path.GetTempPath()).Length;
             service.UpdateService(true);
-            Assert.Contains(SyncServerTests.Received("events.txt", "Cannot start update"), l => l.Contains("Cannot start update"));
+            Assert.Contains(SyncServerTests.Received("events.txt", this.clientID + " Error Cannot start update"), l => l.Contains(this.clientID + " Error Cannot start update"));
             Assert.Equal(temp, Directory.GetDirectories(Path.GetTempPath()).Length);
         }
     }

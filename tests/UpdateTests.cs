@@ -94,6 +94,10 @@ namespace ADSyncService.Tests
             Assert.Equal("1.0.2", File.ReadAllText(Path.Combine(File.ReadAllText(Path.Combine(this.work, "ran")), "readme.txt")));
             Assert.False(Directory.Exists(updateFolder));
             Assert.Contains(SyncServerTests.Received("events.txt", this.clientID + " Information Update started. Restart is required."), l => l.Contains(this.clientID + " Information Update started. Restart"));
+
+            // The same update downloaded once more in this session.
+            string message;
+            Assert.True(UpdateHelper.DownloadUpdate(new UpdateManager.UpdateServiceReference.AppUpdateID { UpdateID = "YOUR-X86-APP-ID/1.0.2" }, out message), message);
             UpdateHelper.CleanUpUpdates();
             UpdateHelper.SaveState();
             Assert.False(File.Exists("UpdateState.bin"));

@@ -216,14 +216,15 @@ namespace UpdateManager
                     //save the association between update ID and its target folder
                     lock (StaticLocker)
                     {
-                        UpdatePaths.Add(updateID.UpdateID, targetDirectoryPath);
+                        UpdatePaths[updateID.UpdateID] = targetDirectoryPath;
                     }
 
                     //Unzip loaded file into folder specified                        
                     string tempFile = Path.Combine(targetDirectoryPath, Path.ChangeExtension(Path.GetRandomFileName(), ".zip"));
-                    Stream output = new FileStream(tempFile, FileMode.Create, FileAccess.Write);
-                    UpdateHelper.CopyStream(downloadUpdateResponse.Data, output);
-                    output.Close();
+                    using (Stream output = new FileStream(tempFile, FileMode.Create, FileAccess.Write))
+                    {
+                        UpdateHelper.CopyStream(downloadUpdateResponse.Data, output);
+                    }
 
                     FastZip fastZip = new FastZip();
                     fastZip.ExtractZip(tempFile, targetDirectoryPath, FastZip.Overwrite.Always, null, null, null, true);

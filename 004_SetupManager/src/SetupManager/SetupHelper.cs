@@ -97,13 +97,14 @@ namespace SetupManager
                 WindowStyle = ProcessWindowStyle.Hidden
             };
 
-            Process msiProc = System.Diagnostics.Process.Start(msiProcInfo);
+            using (Process msiProc = System.Diagnostics.Process.Start(msiProcInfo))
+            {
+                // Blocks with no time limit until msiexec exits.
+                msiProc.WaitForExit();
 
-            // Blocks with no time limit until msiexec exits.
-            msiProc.WaitForExit();
-
-            // The raw msiexec code, where 0 is success and 3010 means a restart is required.
-            return msiProc.ExitCode;
+                // The raw msiexec code, where 0 is success and 3010 means a restart is required.
+                return msiProc.ExitCode;
+            }
         }
 
     }

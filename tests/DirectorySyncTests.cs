@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ADSyncService.AdSync;
 using ADSyncService.ChangeDataProviders;
 using ADSyncService.Configuration;
 using ADSyncService.Configuration.SyncDataServiceProvider;
+using Novell.Directory.Ldap;
 using Xunit;
 
 namespace ADSyncService.Tests
@@ -91,6 +93,39 @@ namespace ADSyncService.Tests
                 Assert.All(all, o => Assert.Equal(new[] { "distinguishedname", "mail" }, o.Data.Select(a => a.Name.ToLowerInvariant()).OrderBy(n => n)));
                 var one = provider.GetData(new[] { Guid(directory, moved) }, new[] { "mail" });
                 Assert.Equal("m@x", one.Single().Data.Single(a => a.Name == "mail").Value[0]);
+            }
+        }
+
+        [Fact]
+        public void ChangeOfAnObjectThatCannotBeReadIsSentOnceItCanBe()
+        {
+            using (var directory = new TestDirectory())
+            {
+                ADSyncConfiguration.SetOption("AdSyncEnabled", "true");
+                ADSyncConfiguration.SetOption("PasswordSyncEnabled", "false");
+                ADSyncConfiguration.SetBaseOuDns(new[] { directory.Ou });
+                ADSyncConfiguration.PropertiesToSync = new[] { "mail" };
+                var user = directory.AddUser("hidden" + directory.Ou.Substring(5, 8), directory.Ou, "h@x");
+                var descriptor = directory.Connection.Read(user, new[] { "nTSecurityDescriptor" }).getAttribute("nTSecurityDescriptor");
+                var server = new FakeSyncDataService();
+                var service = new AdSyncService(server);
+                Assert.True(service.StartTrackingChanges());
+
+                // For now the bind account may not read the user's objectGUID, so binding the user
+                // fails, while DirSync still returns the change.
+                var samba = Process.Start(new ProcessStartInfo("samba-tool", string.Format("dsacl set --objectdn={0} --sddl=(OD;;RP;bf9679e7-0de6-11d0-a285-00aa003049e2;;LA) -H ldap://127.0.0.1 -U Administrator%{1}",
+                    user, Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD"))) { UseShellExecute = false, RedirectStandardOutput = true });
+                samba.StandardOutput.ReadToEnd();
+                samba.WaitForExit();
+                directory.SetMail(user, "h2@x");
+                service.ProcessChangedData();
+                service.SendData();
+                Assert.Empty(Sent(server));
+
+                directory.Connection.Modify(user, new LdapModification(LdapModification.REPLACE, descriptor));
+                service.ProcessChangedData();
+                service.SendData();
+                Assert.Equal("h2@x", Sent(server)[Guid(directory, user)]["mail"]);
             }
         }
     }

@@ -176,13 +176,14 @@ namespace ADSyncService.ChangeDataProviders
                 {
                     using (SearchResultCollection srCollection = dirSearcher.FindAll())
                     {
+                        bool resultRead = false;
                         try
                         {
                             foreach (SearchResult sr in srCollection)
                             {
                                 // Any result, even an ignored one, marks the cookie as worth
                                 // saving, since it has moved past that result.
-                                this.saveDirSyncCookie = true;
+                                resultRead = true;
                                 try
                                 {
                                     this.tracer.TraceVerbose("GetChanges", "Ad sync request: {0}", sr.Path);
@@ -268,7 +269,9 @@ namespace ADSyncService.ChangeDataProviders
                                 }
                                 catch (Exception e)
                                 {
+                                    // Ends the enumeration, so the cookie stays before this object.
                                     this.tracer.ReportException("GetChanges", e, EventLogMessages.CannotGetObject, sr.Path);
+                                    throw;
                                 }
                             }
                         }
@@ -283,6 +286,7 @@ namespace ADSyncService.ChangeDataProviders
                         lock (this.cookieLocker)
                         {
                             this.dirSyncCookie = dirSearcher.DirectorySynchronization.GetDirectorySynchronizationCookie();
+                            this.saveDirSyncCookie |= resultRead;
                         }
                     }
                 }
@@ -522,6 +526,7 @@ namespace ADSyncService.ChangeDataProviders
             catch (Exception e)
             {
                 this.tracer.TraceError("GetChanges", "Cannot get SchemaClassName for {0}: {1}", searchResult.Path, e);
+                throw;
             }
 
             // A move of a unit or container that ends in scope is treated as a rename, and the

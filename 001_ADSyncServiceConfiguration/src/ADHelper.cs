@@ -23,6 +23,8 @@ namespace ADSyncService.Configuration
 				Filter = searchFilter,
 				PageSize = pageSize
 			};
+			// The searcher disposes only a search root it made itself.
+			searcher.Disposed += (sender, e) => directoryEntry.Dispose();
 
 			return searcher;
 		}

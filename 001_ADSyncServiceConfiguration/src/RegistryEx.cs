@@ -76,6 +76,9 @@ namespace ADSyncService.Configuration
         [DllImport("AdvApi32.dll", EntryPoint = "RegSetValueEx", SetLastError = true, CharSet = CharSet.Unicode)]
         public static extern int RegSetValueEx(IntPtr hKey, String lpValueName, Int32 lpReserved, Int32 lpType, IntPtr lpData, Int32 lpcbData);
 
+        [DllImport("AdvApi32.dll", EntryPoint = "RegDeleteValue", SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern int RegDeleteValue(IntPtr hKey, String lpValueName);
+
         /// <summary>
         /// Takes UIntPtr while RegCreateKeyEx hands back an IntPtr handle, so callers must convert
         /// the handle before closing it.

@@ -14,7 +14,7 @@ namespace ADSyncService.Configuration
             this.AppRegistryKey = Registry.LocalMachine.OpenSubKey(appRegistryKey, true);
             if (this.AppRegistryKey == null)
             {
-                Registry.LocalMachine.CreateSubKey(appRegistryKey);
+                Registry.LocalMachine.CreateSubKey(appRegistryKey).Close();
                 this.AppRegistryKey = Registry.LocalMachine.OpenSubKey(appRegistryKey, true);
             }
         }

@@ -25,15 +25,29 @@ namespace ADSyncService.Configuration
             }
         }
 
+        ~RegistryKeyWOW64Loader()
+        {
+            RegistryEx.RegCloseKey((UIntPtr)(ulong)this.HAppRegistryKey.ToInt64());
+        }
+
+        private static void CheckError(int error, string key)
+        {
+            if (error != 0)
+            {
+                throw new ApplicationException(String.Format("Failed to write registry value '{0}' with error {1}.", key, (RegistryEx.RegErrors)error));
+            }
+        }
+
         private static void SetRegistryKeyValue(IntPtr hResult, string key, string value)
         {
-            byte[] data = Encoding.Unicode.GetBytes(value);
+            // REG_SZ data ends with a null character.
+            byte[] data = Encoding.Unicode.GetBytes(value + "\0");
             // Pinned so the native call reads from a fixed address. It is freed in finally even if
             // the call throws.
             GCHandle hold = GCHandle.Alloc(data, GCHandleType.Pinned);
             try
             {
-                RegistryEx.RegSetValueEx(hResult, key, 0, 0x1 /*REG_SZ*/, hold.AddrOfPinnedObject(), data.Length);
+                CheckError(RegistryEx.RegSetValueEx(hResult, key, 0, 0x1 /*REG_SZ*/, hold.AddrOfPinnedObject(), data.Length), key);
             }
             finally
             {
@@ -57,7 +71,8 @@ namespace ADSyncService.Configuration
             try
             {
                 RegistryEx.RegQueryValueEx(hResult, keyValue, 0, out regType, hold.AddrOfPinnedObject(), ref cSize);
-                return Marshal.PtrToStringUni(hold.AddrOfPinnedObject());
+                // Bounded by the size read, as a value stored without its null may lack one.
+                return Marshal.PtrToStringUni(hold.AddrOfPinnedObject(), cSize / 2).TrimEnd('\0');
             }
             finally
             {
@@ -72,7 +87,16 @@ namespace ADSyncService.Configuration
 
         public override void SetValue(string name, string value)
         {
-            RegistryKeyWOW64Loader.SetRegistryKeyValue(this.HAppRegistryKey, name, value);
+            // A null value deletes the name, and deleting a missing name does not throw.
+            if (value == null)
+            {
+                int error = RegistryEx.RegDeleteValue(this.HAppRegistryKey, name);
+                CheckError(error == (int)RegistryEx.RegErrors.ERROR_BADKEY ? 0 : error, name);
+            }
+            else
+            {
+                RegistryKeyWOW64Loader.SetRegistryKeyValue(this.HAppRegistryKey, name, value);
+            }
         }
         
         public override string[] GetValueNames()

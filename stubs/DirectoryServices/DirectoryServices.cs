@@ -188,7 +188,7 @@ namespace System.DirectoryServices
 		}
 	}
 
-	public class DirectorySearcher : IDisposable
+	public class DirectorySearcher : ComponentModel.Component
 	{
 		public DirectorySearcher(DirectoryEntry searchRoot)
 		{
@@ -228,10 +228,6 @@ namespace System.DirectoryServices
 			}
 
 			return new SearchResultCollection(results);
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ADSyncService.AdSync;
@@ -113,10 +112,7 @@ namespace ADSyncService.Tests
 
                 // For now the bind account may not read the user's objectGUID, so binding the user
                 // fails, while DirSync still returns the change.
-                var samba = Process.Start(new ProcessStartInfo("samba-tool", string.Format("dsacl set --objectdn={0} --sddl=(OD;;RP;bf9679e7-0de6-11d0-a285-00aa003049e2;;LA) -H ldap://127.0.0.1 -U Administrator%{1}",
-                    user, Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD"))) { UseShellExecute = false, RedirectStandardOutput = true });
-                samba.StandardOutput.ReadToEnd();
-                samba.WaitForExit();
+                TestDirectory.SambaTool("dsacl set --objectdn=" + user + " --sddl=(OD;;RP;bf9679e7-0de6-11d0-a285-00aa003049e2;;LA)");
                 directory.SetMail(user, "h2@x");
                 service.ProcessChangedData();
                 service.SendData();

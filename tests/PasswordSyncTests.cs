@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
@@ -17,10 +16,7 @@ namespace ADSyncService.Tests
     {
         private static void SetPassword(string account, string password)
         {
-            var samba = Process.Start(new ProcessStartInfo("samba-tool", string.Format("user setpassword {0} --newpassword={1} -H ldap://127.0.0.1 -U Administrator%{2}",
-                account, password, Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD"))) { UseShellExecute = false });
-            samba.WaitForExit();
-            Assert.Equal(0, samba.ExitCode);
+            TestDirectory.SambaTool(string.Format("user setpassword {0} --newpassword={1}", account, password));
         }
 
         private static void SendToIntake(string account, string password)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Novell.Directory.Ldap;
 
@@ -25,6 +26,18 @@ namespace ADSyncService.Tests
             var work = Path.Combine(Path.GetTempPath(), "adsync-test-" + run);
             Directory.CreateDirectory(work);
             Environment.CurrentDirectory = work;
+        }
+
+        /// <summary>
+        /// Runs samba-tool against the domain controller as Administrator.
+        /// </summary>
+        public static void SambaTool(string arguments)
+        {
+            var samba = Process.Start(new ProcessStartInfo("samba-tool", string.Format("{0} -H ldap://127.0.0.1 -U Administrator%{1}",
+                arguments, Environment.GetEnvironmentVariable("ADSYNC_BIND_PASSWORD"))) { UseShellExecute = false, RedirectStandardOutput = true });
+            samba.StandardOutput.ReadToEnd();
+            samba.WaitForExit();
+            Xunit.Assert.Equal(0, samba.ExitCode);
         }
 
         public string AddOu(string dn)

@@ -66,17 +66,24 @@ namespace ADSyncService.ChangeDataProviders
             {
                 try
                 {
+                    // One server for all connections: on Unix, disposing it closes the listening
+                    // socket, and a client already queued on it would be lost.
                     using (var server = new NamedPipeServerStream(PipeName, PipeDirection.In, 1))
                     {
-                        server.WaitForConnection();
-                        if (this.stopping)
+                        while (!this.stopping)
                         {
-                            break;
-                        }
+                            server.WaitForConnection();
+                            if (this.stopping)
+                            {
+                                break;
+                            }
 
-                        using (var reader = new StreamReader(server))
-                        {
-                            this.Receive(reader.ReadLine(), reader.ReadToEnd());
+                            using (var reader = new StreamReader(server, System.Text.Encoding.UTF8, true, 1024, true))
+                            {
+                                this.Receive(reader.ReadLine(), reader.ReadToEnd());
+                            }
+
+                            server.Disconnect();
                         }
                     }
                 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using ADSyncService.AdSync;
 using ADSyncService.Configuration;
 using ADSyncService.Configuration.Service;
@@ -51,7 +50,8 @@ namespace ADSyncService.Tests
                     SetPassword("pw" + run, "Pw-" + run + "-1a");
                     SetPassword("pwout" + run, "Pw-" + run + "-2b");
                     SendToIntake("nobody" + run, "Pw-" + run + "-3c");
-                    Thread.Sleep(1000);
+                    // The intake takes connections one by one; the last one's event says all are queued.
+                    SyncServerTests.Received("events.txt", "Password received for nobody" + run);
                     service.ProcessChangedData();
                     service.SendData();
                     service.SaveState();

@@ -17,7 +17,7 @@ start)
   stubs/settings.sh
   mkdir -p "$WORK"
   IMAGE="env MONO_PATH=$ADSYNC_WCF_CLIENT MONO_EVENTLOG_TYPE=$MONO_EVENTLOG_TYPE ADSYNC_BIND_USER=$ADSYNC_BIND_USER"
-  IMAGE="$IMAGE ADSYNC_BIND_PASSWORD=$ADSYNC_BIND_PASSWORD mono-service -l:$LOCK -d:$WORK $PWD/002_ADSyncService/bin/Debug/net48/ADSyncService.exe"
+  IMAGE="$IMAGE ADSYNC_BIND_PASSWORD=$ADSYNC_BIND_PASSWORD mono-service -l:$LOCK -d:$WORK $PWD/ADSyncService/bin/Debug/net48/ADSyncService.exe"
   csharp -e "Microsoft.Win32.Registry.SetValue(@\"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\ADSync\", \"ImagePath\", @\"$IMAGE\");"
   if [ -f "$LOCK" ] && ! kill -0 "$(cat "$LOCK")" 2>/dev/null; then rm -f "$LOCK"; fi
   sh -c "$IMAGE"

@@ -16,7 +16,7 @@ namespace ADSyncService.Tests
         {
             var work = Path.Combine(Path.GetTempPath(), "adsync-setup-test");
             Directory.CreateDirectory(work);
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(SetupManagerTests).Assembly.Location), "../../../../002_ADSyncService/bin/Debug/net48/ADSyncService.exe"));
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(SetupManagerTests).Assembly.Location), "../../../../ADSyncService/bin/Debug/net48/ADSyncService.exe"));
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\ADSyncSetupTest", "ImagePath", string.Format(
                 "env MONO_PATH={0} ADSYNC_BIND_USER={1} ADSYNC_BIND_PASSWORD={2} mono-service -l:{3}/service.lock -d:{3} {4}",
                 Environment.GetEnvironmentVariable("ADSYNC_WCF_CLIENT"), Environment.GetEnvironmentVariable("ADSYNC_BIND_USER"),

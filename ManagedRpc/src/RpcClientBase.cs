@@ -15,6 +15,7 @@ namespace Managed.Rpc
         const uint RPC_C_AUTHN_WINNT = 10u;
         const uint RPC_C_AUTHN_LEVEL_PKT_PRIVACY = 6u;
         const uint SEC_WINNT_AUTH_IDENTITY_UNICODE = 2u;
+        const uint RPC_C_OPT_CALL_TIMEOUT = 12u;
 
         protected RpcClientBase(string machineName, string protocolSequence,NetworkCredential nc,uint authnSvc)
         {
@@ -40,11 +41,11 @@ namespace Managed.Rpc
         {
             // A negative value is sign-extended through long, so -1 reaches the binding as
             // ulong.MaxValue.
-            int num = Module1.RpcBindingSetOption((void*)this.m_bindingHandle, 12u, (ulong)((long)value));
+            int status = NativeMethods.RpcBindingSetOption(this.m_bindingHandle, RPC_C_OPT_CALL_TIMEOUT, (ulong)(long)value);
             // Any nonzero status is a failure and surfaces with the API name and code.
-            if (num != 0)
+            if (status != 0)
             {
-                throw new RpcException("RpcBindingSetOption", num);
+                throw new RpcException("RpcBindingSetOption", status);
             }
         }
 
@@ -63,29 +64,29 @@ namespace Managed.Rpc
         private unsafe void Initialize(string machineName, string protocolSequence, NetworkCredential nc, uint authnSvc)
         {
             ushort* stringBinding = null;
-            int num;
+            int status;
             fixed (char* protSeq = protocolSequence, networkAddress = machineName)
             {
-                num = Module1.RpcStringBindingComposeW(null, (ushort*)protSeq, (ushort*)networkAddress, null, null, &stringBinding);
+                status = NativeMethods.RpcStringBindingComposeW(null, (ushort*)protSeq, (ushort*)networkAddress, null, null, &stringBinding);
             }
-            if (num != 0)
+            if (status != 0)
             {
-                throw new RpcException("RpcStringBindingComposeW", num);
+                throw new RpcException("RpcStringBindingComposeW", status);
             }
 
             try
             {
                 void* bindingHandle = null;
-                num = Module1.RpcBindingFromStringBindingW(stringBinding, &bindingHandle);
-                if (num != 0)
+                status = NativeMethods.RpcBindingFromStringBindingW(stringBinding, &bindingHandle);
+                if (status != 0)
                 {
-                    throw new RpcException("RpcBindingFromStringBindingW", num);
+                    throw new RpcException("RpcBindingFromStringBindingW", status);
                 }
                 this.m_bindingHandle = bindingHandle;
             }
             finally
             {
-                Module1.RpcStringFreeW(&stringBinding);
+                NativeMethods.RpcStringFreeW(&stringBinding);
             }
 
             if (nc != null)
@@ -98,10 +99,10 @@ namespace Managed.Rpc
                 this.m_pAuth->Password = (ushort*)Marshal.StringToHGlobalUni(nc.Password);
                 this.m_pAuth->PasswordLength = (uint)nc.Password.Length;
                 this.m_pAuth->Flags = SEC_WINNT_AUTH_IDENTITY_UNICODE;
-                num = Module1.RpcBindingSetAuthInfoW(this.m_bindingHandle, null, RPC_C_AUTHN_LEVEL_PKT_PRIVACY, authnSvc, this.m_pAuth, 0u);
-                if (num != 0)
+                status = NativeMethods.RpcBindingSetAuthInfoW(this.m_bindingHandle, null, RPC_C_AUTHN_LEVEL_PKT_PRIVACY, authnSvc, this.m_pAuth, 0u);
+                if (status != 0)
                 {
-                    throw new RpcException("RpcBindingSetAuthInfoW", num);
+                    throw new RpcException("RpcBindingSetAuthInfoW", status);
                 }
             }
         }
@@ -109,23 +110,23 @@ namespace Managed.Rpc
         /// <summary>
         /// Frees the binding handle and the auth info.
         /// </summary>
-        private unsafe void ji()
+        private unsafe void FreeBinding()
         {
             if (this.m_bindingHandle != null)
             {
                 void* bindingHandle = this.m_bindingHandle;
-                Module1.RpcBindingFree(&bindingHandle);
+                NativeMethods.RpcBindingFree(&bindingHandle);
                 this.m_bindingHandle = null;
             }
             this.FreeAuthInfo();
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+        protected virtual void Dispose(bool disposing)
         {
-            // Cleanup here runs only when p is true, as on the Dispose() path.
-            if (p)
+            // Cleanup here runs only when disposing is true, as on the Dispose() path.
+            if (disposing)
             {
-                ji();
+                FreeBinding();
             }
         }
 

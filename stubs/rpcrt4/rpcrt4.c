@@ -1,5 +1,5 @@
 /* Stand-in for the Windows RPC runtime (rpcrt4.dll): the binding-handle functions that
- * ManagedRpc's Module1 declares, with real string-binding, handle, option and auth-info
+ * ManagedRpc's NativeMethods declares, with real string-binding, handle, option and auth-info
  * bookkeeping and Windows' RPC_S_* status codes. It makes no network calls. */
 #include <stdint.h>
 #include <stdlib.h>

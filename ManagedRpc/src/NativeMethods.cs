@@ -17,7 +17,7 @@ namespace Managed.Rpc
     /// <summary>
     /// The rpcrt4 functions RpcClientBase calls.
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class NativeMethods
     {
         [DllImport("rpcrt4.dll")]
         public static extern int RpcStringBindingComposeW(ushort* objUuid, ushort* protSeq, ushort* networkAddr, ushort* endpoint, ushort* options, ushort** stringBinding);

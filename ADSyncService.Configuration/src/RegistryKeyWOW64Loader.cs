@@ -15,10 +15,10 @@ namespace ADSyncService.Configuration
         public RegistryKeyWOW64Loader(string appRegistryKey)
         {
             RegistryEx.RegFlags flags = RegistryEx.RegFlags.KEY_ALL_ACCESS | RegistryEx.RegFlags.KEY_WOW64_64KEY;
-            int hr;
+            int disposition;
             // Opens the key with full access, or creates it if absent. The handle is kept in
             // HAppRegistryKey for later reads and writes.
-            int error = RegistryEx.RegCreateKeyEx(RegistryEx.HKEY_LOCAL_MACHINE, appRegistryKey, 0, null, 0u, (int)flags, 0, out this.HAppRegistryKey, out hr);
+            int error = RegistryEx.RegCreateKeyEx(RegistryEx.HKEY_LOCAL_MACHINE, appRegistryKey, 0, null, 0u, (int)flags, 0, out this.HAppRegistryKey, out disposition);
             if (error != 0)
             {
                 throw new ApplicationException(String.Format("Failed to create or open registry key 'HKLM\\{0}' with error {1}.", appRegistryKey, (RegistryEx.RegErrors)error));
@@ -47,7 +47,7 @@ namespace ADSyncService.Configuration
             GCHandle hold = GCHandle.Alloc(data, GCHandleType.Pinned);
             try
             {
-                CheckError(RegistryEx.RegSetValueEx(hResult, key, 0, 0x1 /*REG_SZ*/, hold.AddrOfPinnedObject(), data.Length), key);
+                CheckError(RegistryEx.RegSetValueEx(hResult, key, 0, RegistryEx.REG_SZ, hold.AddrOfPinnedObject(), data.Length), key);
             }
             finally
             {

@@ -177,7 +177,7 @@ namespace ADSyncService.Configuration
             {
                 string formattedMessage = SafeFormat(message.Message, args);
                 // Failures are traced instead of thrown.
-                EventLog.WriteEntry("ADSync Service", formattedMessage, message.Type, message.EventID);
+                EventLog.WriteEntry(ADSyncConfiguration.EventlogSource, formattedMessage, message.Type, message.EventID);
             }
             catch (Exception ex)
             {

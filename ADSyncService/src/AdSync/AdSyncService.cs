@@ -127,7 +127,7 @@ namespace ADSyncService.AdSync
 			UpdateHelper.InitConfiguration(new UpdateHelperConfig
 			{
 				LogLevel = AdSyncService.LogLevel,
-				EventlogSource = "ADSync Service",
+				EventlogSource = ADSyncConfiguration.EventlogSource,
 				EventLogLevel = ADSyncConfiguration.EventLogLevel,
 				UpdateServiceURL = ADSyncConfiguration.UpdateService
 			});
@@ -240,32 +240,32 @@ namespace ADSyncService.AdSync
 					try
 					{
 						//получает список
-						int[] completedOperations;
+						int[] operationIDs;
 						lock (operations.SyncRoot)
 						{
 							// Copying and clearing under SyncRoot keeps IDs enqueued by workers at
 							// this moment from being lost between the two steps.
-							completedOperations = operations.Cast<int>().ToArray();
+							operationIDs = operations.Cast<int>().ToArray();
 							operations.Clear();
 						}
 
-						var reportedOps = string.Join(", ", completedOperations.Select(o => o.ToString()).ToArray());
+						var reportedOps = string.Join(", ", operationIDs.Select(o => o.ToString()).ToArray());
 						try
 						{
 							if (isCompleted)
 							{
 								this.Tracer.TraceVerbose("ReportOperations", "Operations {0} completed", reportedOps);
-								service.ReportCompletedOperations(new ReportCompletedOperationsRequest(this.clientID, completedOperations));
+								service.ReportCompletedOperations(new ReportCompletedOperationsRequest(this.clientID, operationIDs));
 							}
 							else
 							{
 								this.Tracer.TraceVerbose("ReportOperations", "Operations {0} not completed", reportedOps);
-								service.ReportNotCompletedOperations(new ReportNotCompletedOperationsRequest(this.clientID, completedOperations));
+								service.ReportNotCompletedOperations(new ReportNotCompletedOperationsRequest(this.clientID, operationIDs));
 							}
 
 							lock (Locker)
 							{
-								this.PendingOperations = this.PendingOperations.Except(completedOperations).ToList();
+								this.PendingOperations = this.PendingOperations.Except(operationIDs).ToList();
 							}
 						}
 						catch (Exception)
@@ -273,7 +273,7 @@ namespace ADSyncService.AdSync
 							// On a failed report the IDs go back into the queue for the next cycle
 							// and stay in PendingOperations, so they are neither rerun nor
 							// forgotten.
-							Array.ForEach(completedOperations, operationID => operations.Enqueue(operationID));
+							Array.ForEach(operationIDs, operationID => operations.Enqueue(operationID));
 							throw;
 						}
 					}
@@ -626,7 +626,7 @@ namespace ADSyncService.AdSync
 
 					// Call statistics are included only when the channel implementation exposes
 					// them.
-					ICallStatistics statService = ((object)service) as ICallStatistics;
+					ICallStatistics statService = service as ICallStatistics;
 					if (statService != null)
 					{
 						Statistics statistics = statService.GetStatistics();

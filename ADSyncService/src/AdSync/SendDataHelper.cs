@@ -190,7 +190,7 @@ namespace ADSyncService.AdSync
             List<DataToSend> dataToSendAfterError = new List<DataToSend>();
             try
             {
-                int maxNumOfPropertiesInRequest = 0;
+                int numOfPropertiesInRequest = 0;
                 List<DataToSend> dataToSendCurrent = new List<DataToSend>();
 
                 while (dataToSend.Any() || dataToSendCurrent.Any())
@@ -232,7 +232,7 @@ namespace ADSyncService.AdSync
                                 // batch stays strictly under MaxSendObjectProperties. For example,
                                 // with a limit of 100 and 60 rows already batched, a 40-row item
                                 // gives 100 > 100, which is false, so the batch is flushed first.
-                                send &= !currentObjectData.SeparateData && ADSyncConfiguration.MaxSendObjectProperties > currentObjectData.Data.Rows.Count + maxNumOfPropertiesInRequest;
+                                send &= !currentObjectData.SeparateData && ADSyncConfiguration.MaxSendObjectProperties > currentObjectData.Data.Rows.Count + numOfPropertiesInRequest;
                             }
                         }
                         if (!send && dataToSendCurrent.Any())
@@ -284,14 +284,14 @@ namespace ADSyncService.AdSync
                             dataToSendCurrent.Clear();
                             // The row counter resets with the batch, whether the send succeeded or
                             // failed.
-                            maxNumOfPropertiesInRequest = 0;
+                            numOfPropertiesInRequest = 0;
                         }
                         if (currentObjectData != null)
                         {
                             dataToSendCurrent.Add(currentObjectData);
                             // The counter totals the rows of every item in the open batch and is
                             // used by the size check above.
-                            maxNumOfPropertiesInRequest += currentObjectData.Data.Rows.Count;
+                            numOfPropertiesInRequest += currentObjectData.Data.Rows.Count;
                         }
                     }
                     catch

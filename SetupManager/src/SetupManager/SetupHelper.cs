@@ -32,7 +32,7 @@ namespace SetupManager
                 ServiceController service = new ServiceController(serviceName);
                 // The constructor does not check that the service exists; reading ServiceName does
                 // and throws InvalidOperationException when it is missing.
-                string test = service.ServiceName; //In fact both expression as statement as the test of the service name can both serve isvalid check
+                _ = service.ServiceName;
                 return service;
             }
             catch (InvalidOperationException)

@@ -56,7 +56,7 @@ namespace TraceUtils {
                   break;
               case EventLogEntryType.Information:
                   traceLevel = logLevel.TraceInfo;
-                  eventLogLevel = 3;
+                  eventLogLevel = (int)TraceLevel.Info;
                   break;
           }
           // An entry is written only when its level number is at or below EventLogLevel; trace

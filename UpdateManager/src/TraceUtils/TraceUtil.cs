@@ -28,7 +28,7 @@ namespace TraceUtils
         /// </summary>
         public static TraceSwitch LogLevel = new TraceSwitch("SetupHelper", "Trace switch");
         public static string EventlogSource = "SetupHelperService";
-        public static int EventLogLevel = 1;
+        public static int EventLogLevel = (int)TraceLevel.Error;
 
         /// <summary>
         /// Log a message to Windows event log

@@ -252,7 +252,7 @@ namespace UpdateManager
         /// <summary>
         /// Start an update process
         /// </summary>
-        /// <param name="UpdateID">ID of the update</param>
+        /// <param name="updateID">ID of the update</param>
         /// <param name="updateAppName">name of the update application in the updatepatch</param>
         /// <param name="message">result message</param>
         /// <returns>true - if successful, false - otherwise</returns>
@@ -303,7 +303,7 @@ namespace UpdateManager
         /// <summary>
         /// Start an update process
         /// </summary>
-        /// <param name="UpdateID">ID of the update</param>
+        /// <param name="updateID">ID of the update</param>
         /// <param name="message">result message</param>
         /// <returns>true - if successful, false - otherwise</returns>
         static public bool RunUpdate(AppUpdateID updateID, out string message)

@@ -90,8 +90,7 @@ namespace ADSyncService.Configuration
             // uses the loader that asks for the 64-bit view explicitly.
             if (Is64BitProcess == false && Is64BitMachine == true)
             {
-                IRegistryKeyLoader loader = new RegistryKeyWOW64Loader(appRegistryKey);
-                return loader;
+                return new RegistryKeyWOW64Loader(appRegistryKey);
             }
             else
             {

@@ -10,7 +10,7 @@ using Xunit;
 namespace ADSyncService.Tests
 {
     [Collection("registry")]
-    public class BuildMendTests
+    public class TracerAndSplitTests
     {
         [Fact]
         public void ReportExceptionLeavesTheSharedMessageAsItWas()
